@@ -1,0 +1,46 @@
+using log4net;
+using System;
+using ZalsaRen.AlrodorGo.Common;
+using ZalsaRen.PM.DJango.OnPremiseNotificationService.Entities;
+using ZalsaRen.AlrodorGo.Entities;
+
+namespace ZalsaRen.AlrodorGo.Mobility
+{
+    public class EntitlementManager
+    {
+        ILog errorLog = LogManager.GetLogger("ErrorLog");
+        ILog auditLog = LogManager.GetLogger("AuditLog");
+
+        #region Public Methods
+
+        public EntitlementManager()
+        {
+
+        }
+
+        /// <summary>
+        /// Compares against UTC now, so expiryDate should be UTC. Fractional days count: 30.5 days
+        /// left is in good standing, 0.5 is expiring soon, and zero or less is expired.
+        /// </summary>
+        public AmpCodes GetAMPExpiry(DateTime expiryDate)
+        {
+            double totalExpiryDays = (expiryDate - DateTime.UtcNow).TotalDays;
+            
+            if (totalExpiryDays <= 30 && totalExpiryDays > 0)
+            {
+                return AmpCodes.ExpiringSoon;
+            }
+            else if (totalExpiryDays <= 0)
+            {
+                return AmpCodes.Expired;
+            }            
+            else
+            {
+                return AmpCodes.InGoodStanding;
+            }
+
+        }
+
+        #endregion
+    }
+}

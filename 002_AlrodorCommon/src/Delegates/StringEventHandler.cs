@@ -1,0 +1,5 @@
+namespace Alrodor.Common.Delegates
+{
+    /// <summary>Method that handles the event.  This will pass both the sender and element to it's event handlers.</summary>
+    public delegate void StringEventHandler(object sender, string item);
+}

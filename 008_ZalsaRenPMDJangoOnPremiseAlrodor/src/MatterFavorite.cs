@@ -1,0 +1,21 @@
+namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
+{
+    /// <summary>
+    /// This entity has navigation to an Employee and a Matter. ListPosition gives its place in the
+    /// employee's list.
+    /// </summary>
+    public class MatterFavorite
+    {
+        public int Id { get; set; }
+        public byte[] Timestamp { get; set; }
+        public int EmployeeID { get; set; }
+        /// <summary>
+        /// This holds the matter's system number, which links the entry to Matter.
+        /// </summary>
+        public int SystemNumber { get; set; }
+        public short ListPosition { get; set; }
+    
+        public virtual Employee Employee { get; set; }
+        public virtual Matter Matter { get; set; }
+    }
+}
