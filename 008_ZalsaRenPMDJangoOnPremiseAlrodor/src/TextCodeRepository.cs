@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 
 using ZalsaRen.PM.DJango.Common;
 using ZalsaRen.PM.DJango.Contracts;
-using ZalsaRen.PM.DJango.Security.Oauth;
 
 using log4net;
 
