@@ -1,5 +1,3 @@
-using Alrodor.Common.BusinessLogic;
-
 namespace Alrodor.Common
 {
     public enum DataConflictType

@@ -7,7 +7,6 @@ namespace Alrodor.Common
     /// Each member carries a Description text alongside a fixed explicit value. None is 0, the
     /// default of an unset field, so an uninitialized format means no formatting.
     /// </summary>
-    [System.ComponentModel.DesignerCategory("")]
     public enum LabelFormat
     {
         [Description("None")]

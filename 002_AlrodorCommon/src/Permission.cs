@@ -2,7 +2,6 @@ using System.ComponentModel;
 
 namespace Alrodor.Common
 {
-    [System.ComponentModel.DesignerCategory("")]
     public enum Permission
     {
         /// <summary>

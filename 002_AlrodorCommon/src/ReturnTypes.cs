@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 namespace Alrodor.Common
 {
-    [System.ComponentModel.DesignerCategory("")]
     public enum ReturnTypes
     {
         /// <summary>

@@ -4,7 +4,6 @@ using System.ComponentModel;
 
 namespace Alrodor.Common
 {
-    [System.ComponentModel.DesignerCategory("")]
     public enum RuleTypeCode
     {
         /// <summary>

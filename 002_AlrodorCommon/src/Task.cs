@@ -2,6 +2,9 @@ using Alrodor.Common.Interfaces;
 
 namespace Alrodor.Common
 {
+    /// <summary>
+    /// The handler receives only the task, with no sender.
+    /// </summary>
     public delegate void TaskEventHandler(Task task);
     /// <summary>
     /// One validation issue for a column of an item, with a severity that raises SeverityChanged
@@ -173,7 +176,7 @@ namespace Alrodor.Common
             get { return string.IsNullOrEmpty(_instructions) ? _issue : _instructions ; }
             set
             {
-                _issue = value;
+                _instructions = value;
             }
         }
         public string ItemValue 

@@ -20,9 +20,9 @@ namespace Alrodor.Common
         {
             this.Add(task);
         }
-        public new TaskList this[int index]
+        public new Task this[int index]
         {
-            get { return base[index] as TaskList; }
+            get { return base[index] as Task; }
             set { base[index] = value; }
         }
         public SeverityTypeCode TaskLevel

@@ -350,7 +350,7 @@ namespace Alrodor.Common.Globalization
 
                         if (resourceClassName.Length == 0)
                         {
-                            resourceString = Alrodor.Common.Globalization.ResourceManagement.GetResource(basePropertyDescriptor.ComponentType.BaseType.Name, 
+                            resourceString = Alrodor.Common.ResourceManagement.GetResource(basePropertyDescriptor.ComponentType.BaseType.Name, 
                                 basePropertyDescriptor.ComponentType.Assembly, resourceId);
                         }
                         else
@@ -359,7 +359,7 @@ namespace Alrodor.Common.Globalization
                             {
                                 resourceClassId = ((GlobalizedResourceNameAttribute)classAttribute).ClassName;
 
-                                resourceString = Alrodor.Common.Globalization.ResourceManagement.GetResource(resourceClassId, 
+                                resourceString = Alrodor.Common.ResourceManagement.GetResource(resourceClassId, 
                                     basePropertyDescriptor.ComponentType.Assembly, resourceId);
 
                                 if (resourceString != null)
@@ -460,12 +460,12 @@ namespace Alrodor.Common.Globalization
                     {
                         // The key gets ".Description" appended. For example, "Grid.Width" becomes
                         // "Grid.Width.Description".
-                        resourceString = Alrodor.Common.Globalization.ResourceManagement.GetResource(basePropertyDescriptor.ComponentType.BaseType.Name, 
+                        resourceString = Alrodor.Common.ResourceManagement.GetResource(basePropertyDescriptor.ComponentType.BaseType.Name, 
                             basePropertyDescriptor.ComponentType.Assembly, resourceId + ".Description");
                     }
                     else
                     {
-                        resourceString = Alrodor.Common.Globalization.ResourceManagement.GetResource(resourceClassName, 
+                        resourceString = Alrodor.Common.ResourceManagement.GetResource(resourceClassName, 
                             basePropertyDescriptor.ComponentType.Assembly, resourceId + ".Description");
                     }
                 }
