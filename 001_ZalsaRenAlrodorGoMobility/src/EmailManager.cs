@@ -66,8 +66,11 @@ namespace ZalsaRen.AlrodorGo.Mobility
 
 
                 // Starting a mailto: URI opens whichever client is registered as the default mail
-                // handler.
-                Process.Start(emailData.ToString());
+                // handler. Mono on Linux stops short of its opener, so there xdg-open is started with it.
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    Process.Start("xdg-open", "\"" + emailData + "\"");
+                else
+                    Process.Start(emailData.ToString());
                 return 0;
             }
             // If an error occured log the error in the error log file.

@@ -1,7 +1,6 @@
 using log4net;
 using System;
 using ZalsaRen.AlrodorGo.Common;
-using ZalsaRen.PM.DJango.OnPremiseNotificationService.Entities;
 using ZalsaRen.AlrodorGo.Entities;
 
 namespace ZalsaRen.AlrodorGo.Mobility
@@ -28,15 +27,15 @@ namespace ZalsaRen.AlrodorGo.Mobility
             
             if (totalExpiryDays <= 30 && totalExpiryDays > 0)
             {
-                return AmpCodes.ExpiringSoon;
+                return AmpCodes.AMP30DaysToExpire;
             }
             else if (totalExpiryDays <= 0)
             {
-                return AmpCodes.Expired;
+                return AmpCodes.AMPExpired;
             }            
             else
             {
-                return AmpCodes.InGoodStanding;
+                return AmpCodes.AMPValid;
             }
 
         }

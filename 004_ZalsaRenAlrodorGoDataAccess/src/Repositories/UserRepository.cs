@@ -34,6 +34,36 @@ namespace ZalsaRen.AlrodorGo.DataAccess.Repositories
             _context = context;
         }
 
+        public List<UserEntity> GetUserData()
+        {
+            List<UserEntity> users = new List<UserEntity>();
+            try
+            {
+
+                using (_context)
+                {
+
+                    foreach (var user in _context.Employees)
+                    {
+
+                        var employeeRow = _context.MobileEmployees.Where(x => x.MEEmpSysNbr == user.EmpSysNbr).FirstOrDefault();
+                        UserEntity userEntity = new UserEntity { User_ID = user.EmpSysNbr, User_name = user.EmpID, User_Description = user.EmpName, MobileEmailAddr = user.EmpEmail};
+
+                        if(employeeRow!=null)
+                        {
+                            userEntity.Password = employeeRow.MEMobilePassword;
+                        }
+                        users.Add(userEntity);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            return users;
+        }
+
         public List<UserEntity> GetUserData(int UserID)
         {
             List<UserEntity> users = new List<UserEntity>();
@@ -143,6 +173,10 @@ namespace ZalsaRen.AlrodorGo.DataAccess.Repositories
 
         public void UpdateUsers(List<UserEntity> userList)
         {
+            foreach (var user in userList)
+            {
+                UpdateUser(user);
+            }
         }
 
         private static byte[] GetBytes(string str)
@@ -268,8 +302,10 @@ namespace ZalsaRen.AlrodorGo.DataAccess.Repositories
         public bool CheckPrevPassword(int userID, string pwd)
         {
             pwd = EncryptDecrypt(pwd);
+            // The history is kept under the user's MobileEmployeeID (UpdateUser), the caller gives the EmpSysNbr.
+            int mobileEmployeeId = _context.MobileEmployees.Where(x => x.MEEmpSysNbr == userID).Select(x => x.MobileEmployeeID).FirstOrDefault();
 
-            var query = _context.MobileOldPasswords.Where(data => data.MOPMEID == userID && !data.MOPOldPasswordLvl1.Contains(pwd) && (data.MOPOldPasswordLvl2.Contains(pwd) || data.MOPOldPasswordLvl3.Contains(pwd) ||
+            var query = _context.MobileOldPasswords.Where(data => data.MOPMEID == mobileEmployeeId && !data.MOPOldPasswordLvl1.Contains(pwd) && (data.MOPOldPasswordLvl2.Contains(pwd) || data.MOPOldPasswordLvl3.Contains(pwd) ||
                 data.MOPOldPasswordLvl4.Contains(pwd) || data.MOPOldPasswordLvl5.Contains(pwd))).SingleOrDefault();
             if (query != null)
                 return true;
