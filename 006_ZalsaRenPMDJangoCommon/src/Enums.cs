@@ -15,7 +15,20 @@ namespace ZalsaRen.PM.DJango.Common
         ExpenseCode,
         IncurredBy,
         Permission,
-        AccountingPeriod
+        AccountingPeriod,
+        Time,
+        Dev,
+        Billing,
+        BillingTime,
+        Default,
+        Response,
+
+        /// <summary>
+        /// Other names the service uses for the modules above; each keeps the value of its like.
+        /// </summary>
+        Task = TaskCode,
+        Activity = ActivityCode,
+        Account = AccountingPeriod
     };
 
     public enum ErrorCodes
@@ -61,7 +74,31 @@ namespace ZalsaRen.PM.DJango.Common
         NoClientFound = 1032,
         ValidationFailed = 1033,
         PermissionDenied = 1034,
-        InvalidCustomer = 1035
+        InvalidCustomer = 1035,
+        InvalidPasswordToken = 1036,
+        UserTokenExpired = 1037,
+        OnPremise_Empty_ContactId_and_MatterId = 1038,
+        BillingConflict = 1039,
+        WarningPopUp = 1040,
+        Error = 1041,
+        NoActivePeriods = 1042,
+
+        /// <summary>
+        /// Other names the service uses for the codes above; each keeps the value of its like.
+        /// </summary>
+        InvalidUserToken = InvalidToken,
+        ObjectNotFound = NoRecordsFound,
+        NotFound = NoRecordsFound,
+        RecordsNotFound = NoRecordsFound,
+        SecurityUserNotExists = NoRecordsFound,
+        OnPremise_Invalid_MatterId = NoMatterFound,
+        OnPremise_Invalid_ContactID = NoClientFound,
+        Validation = ValidationFailed,
+        DifferentMBA = DiffMBAWithBill,
+        SameMBA = SameMBAWithBill,
+        ClientOrMatterMismatch = ClientMatterMismatch,
+        NoPermission = PermissionDenied,
+        EmptyInput = IsRequiredField
     }
 
     /// <summary>

@@ -89,6 +89,13 @@ namespace ZalsaRen.PM.DJango.Contracts
 
         public string SecUserId { get; set; }
 
+        /// <summary>
+        /// Name of the user who created the entry, and the reason given when it was rejected.
+        /// </summary>
+        public string UserName { get; set; }
+
+        public string RejectReason { get; set; }
+
         [JsonIgnore]
         public Error ErrorData { get; set; }
     }

@@ -44,6 +44,11 @@ namespace ZalsaRen.PM.DJango.Contracts
 
         public bool IsMostRecent { get; set; }
 
+        /// <summary>
+        /// "1" when the user may enter against the matter.
+        /// </summary>
+        public string AccessCode { get; set; }
+
         [JsonIgnore]
         public Error ErrorData { get; set; }
     }

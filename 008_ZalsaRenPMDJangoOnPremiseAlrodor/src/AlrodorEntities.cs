@@ -81,5 +81,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
         public virtual DbSet<TimeEntryApproval> TimeEntryApprovals { get; set; }
         public virtual DbSet<ActngPeriod> ActngPeriods { get; set; }
         public virtual DbSet<ActngYear> ActngYears { get; set; }
+        public virtual DbSet<AlrodorUser> Users { get; set; }
+        public virtual DbSet<ExternalEntry> ExternalEntries { get; set; }
     }
 }

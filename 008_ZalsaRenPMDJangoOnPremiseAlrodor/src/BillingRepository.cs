@@ -1,8 +1,6 @@
 using ZalsaRen.PM.DJango.Common;
-using ZalsaRen.PM.DJango.Common.Constants;
+using static ZalsaRen.PM.DJango.Common.Constants;
 using ZalsaRen.PM.DJango.Contracts;
-using ZalsaRen.PM.DJango.OnPremise.Alrodor.Service.Common;
-using ZalsaRen.PM.DJango.OnPremise.Alrodor.Service.FieldAccessSetting;
 using ZalsaRen.PM.DJango.Security;
 using Newtonsoft.Json;
 using System;
@@ -55,7 +53,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
             {
                 BillingRequest billingRequest = JsonConvert.DeserializeObject<BillingRequest>(request.Body.MessageContent);
 
-                billingRequest.PageNumber  = billingRequest.PageNumber > 0 ? ( uint ) billingRequest.PageNumber : 1;
+                billingRequest.PageNumber  = billingRequest.PageNumber > 0 ? billingRequest.PageNumber : 1;
                 int skip = ( (int) billingRequest.PageNumber - 1) * (int) billingRequest.PageSize;
 
                 if (DateTime.Compare(billingRequest.FromDate, new DateTime(0001, 01, 01, 0, 0, 0))  == 0 || billingRequest.FromDate == null)

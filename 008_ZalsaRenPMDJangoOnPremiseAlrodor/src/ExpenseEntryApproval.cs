@@ -16,6 +16,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
         public int InitialOwnerID { get; set; }
         public int FinalOwnerID { get; set; }
         public int AttachmentID { get; set; }
+        public string AcceptRejectReason { get; set; }
     
         public virtual Employee Employee { get; set; }
     }

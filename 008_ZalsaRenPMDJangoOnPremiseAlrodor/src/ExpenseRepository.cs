@@ -93,7 +93,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                                                && (string.IsNullOrWhiteSpace(expenseRequest.SearchTerm)
                                                || u.Name.Contains(expenseRequest.SearchTerm)
                                                || tle.ExpenseCode.Contains(expenseRequest.SearchTerm)
-                                               || cl.CliName.Contains(expenseRequest.SearchTerm)
+                                               || cl.CliNickName.Contains(expenseRequest.SearchTerm)
                                                || ma.MatDescription.Contains(expenseRequest.SearchTerm)
                                                || ec.ExpCdText.Contains(expenseRequest.SearchTerm)
                                                || (eec.EmergencyServices.Contains(expenseRequest.SearchTerm))
@@ -110,7 +110,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                                                    ecs = ec,
                                                    ImageLink = atc != null && !string.IsNullOrEmpty(atc.Name) ? atc.Name : string.Empty,
                                                    RejectReason = attc2 != null && !string.IsNullOrEmpty(attc2.Name) ?
-                                                   JsonConvert.DeserializeObject<ExpenseRepository.RejectAttachment>(attc2.AttachmentObject).EAAcceptRejectReason
+                                                   JsonConvert.DeserializeObject<ExpenseRepository.RejectAttachment>(System.Text.Encoding.UTF8.GetString(attc2.AttachmentObject)).EAAcceptRejectReason
                                                    : (eea2 != null ? eea2.AcceptRejectReason : string.Empty),
                                                })
                                                .AsEnumerable()
@@ -119,13 +119,13 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                                                .Select(t => new Expense
                                                {
                                                    ExpenseCode = t.es.ExpenseCode,
-                                                   ExpenseDesc = t.ecs != null ? t.ecs.ExpCdText : null,
+                                                   ExpenseCodeDesc = t.ecs != null ? t.ecs.ExpCdText : null,
                                                    ExpenseID = t.es.EntryID.ToString(),
                                                    ContactCode = t.cs.CliCode,
                                                    ContactID = t.cs.CliSysNbr.ToString(),
-                                                   ContactName = t.cs.CliName,
+                                                   ContactName = t.cs.CliNickName,
                                                    MatterCode = t.ms.MatCode,
-                                                   MatterDescription = t.ms.MatDescription,
+                                                   MatterName = t.ms.MatDescription,
                                                    MatterID = t.ms.MatSysNbr.ToString(),
                                                    Code1 = t.es.Code1,
                                                    Code2 = t.es.Code2,
@@ -135,8 +135,8 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                                                    Amount = t.es.Amount ?? 0,
                                                    Explanation = t.es.Narrative,
                                                    UserName = t.us != null ? t.us.Name : string.Empty,
-                                                   ExpenseStatus = t.es.EntryStatus ?? 0,
-                                                   ImageLink = t.ImageLink,
+                                                   EntryStatus = t.es.EntryStatus,
+                                                   AttachmentName = t.ImageLink,
                                                    RejectReason = t.RejectReason,
                                                    TaskCodeId = t.es.TaskCode
                                                }).Skip(skip).Take(expenseRequest.PageSize).ToList<Expense>();

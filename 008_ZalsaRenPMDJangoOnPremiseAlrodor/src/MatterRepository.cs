@@ -31,7 +31,6 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                     using (AlrodorEntities dbContext = new AlrodorEntities(ConnectionHelper.GetConStrSQL(request.Header.FirmID)))
                     {
 
-                        var matterISearch = mattRequest as IMatterSearch;
                         string searchText = mattRequest.Filter;
                         var result = (from m in dbContext.Matters
                                       join c in dbContext.Clients
@@ -39,7 +38,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                                       where ((m.MatLockFlag == "0" || m.MatLockFlag == "2") &&
                                       (m.MatStatusFlag == "O" || m.MatStatusFlag == "F") &&
                                       (string.IsNullOrEmpty(searchText) ? 1 == 1 : (m.MatCode.Contains(searchText) || m.MatNickName.Contains(searchText)))
-                                      && c.CliSysNbr == matterISearch.ClientID
+                                      && c.CliSysNbr == mattRequest.ContactID
                                       )
                                       orderby m.MatNickName
                                       select new { m, c })
@@ -48,14 +47,12 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                         if (result.Any())
                         {
                             int clientCodeSize = CommonHelper.GetClientCodeSize(request.Header.FirmID);
-                            matterResults = new PagedResult<ZalsaRen.PM.DJango.Contracts.Matter>();
-                            matterResults.Valid = true;
                             //If Instance based subscription return items as is.
                             if (Constants.SubscriptionType.Instance == TenantHelper.GetFirmSubscriptionType(request.Header.FirmID))
                             {
                                 foreach (var item in result)
                                 {
-                                    matterList.Add(new ZalsaRen.PM.DJango.Contracts.Matter(item.m) { AccessCode = "1", ClientCode = item.c.CliCode });
+                                    matterList.Add(new ZalsaRen.PM.DJango.Contracts.Matter { MatterId = item.m.MatSysNbr.ToString(), MatterName = item.m.MatNickName, MatterCode = item.m.MatCode, MatterBillingAgreement = item.m.MatBillAgreeCode, RelatedContactID = item.c.CliSysNbr.ToString(), RelatedContactCode = item.c.CliCode, RelatedContactName = item.c.CliNickName, AccessCode = "1" });
 
                                 }
                             }
@@ -74,14 +71,10 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                                     if (clientCode.Length > clientCodeSize)
                                         clientCode = clientCode.Substring(clientCode.Length - clientCodeSize);
 
-                                    matterList.Add(new ZalsaRen.PM.DJango.Contracts.Matter(item.m) { AccessCode = "1", MatterCode = matterCode, ClientCode = clientCode });
+                                    matterList.Add(new ZalsaRen.PM.DJango.Contracts.Matter { MatterId = item.m.MatSysNbr.ToString(), MatterName = item.m.MatNickName, MatterCode = matterCode, MatterBillingAgreement = item.m.MatBillAgreeCode, RelatedContactID = item.c.CliSysNbr.ToString(), RelatedContactCode = clientCode, RelatedContactName = item.c.CliNickName, AccessCode = "1" });
                                 }
                             }
-                            matterResults.PageNumber = mattRequest.PageNumber;
-                            matterResults.PageSize = mattRequest.PageSize;
-                            matterResults.TotalRecords = matterList.Count;
-                            matterResults.Data = matterList;
-                            matterResults.TotalPages = (int)Math.Ceiling((float)matterResults.TotalRecords / matterResults.PageSize);
+                            matterResults = new PagedResult<ZalsaRen.PM.DJango.Contracts.Matter>(matterList, mattRequest.PageNumber, mattRequest.PageSize, matterList.Count);
                         }
                     }
                 });

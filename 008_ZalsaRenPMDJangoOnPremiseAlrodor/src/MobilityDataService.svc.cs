@@ -89,11 +89,11 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
         /// </summary>
         /// <param name="request"></param>
         /// <returns>Matter details</returns>
-        public async Task<List<Matter>> GetMatters(DJangoRequest request)
+        public async Task<List<Contracts.Matter>> GetMatters(DJangoRequest request)
         {
 			MatterRepository matterRepository = new MatterRepository();
 
-			List<Matter> matterList;
+			List<Contracts.Matter> matterList;
 
             try
             {
@@ -109,7 +109,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                 else
                 {
                     auditLog.Info("Token validation failed: ", request);
-                    Matter matter = new Matter
+                    Contracts.Matter matter = new Contracts.Matter
                     {
                         ErrorData = new Error
                         {
@@ -121,7 +121,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                     // List endpoints signal a bad token with a one-element list whose item has
                     // ErrorData set, never with an empty list. Clients must check the first item
                     // before treating the list as data.
-                    matterList = new List<Matter> { matter };
+                    matterList = new List<Contracts.Matter> { matter };
                 }
 
             }
@@ -144,10 +144,10 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
-        public async Task<List<TaskCode>> GetTaskCodes(DJangoRequest request)
+        public async Task<List<Contracts.TaskCode>> GetTaskCodes(DJangoRequest request)
         {
             CodeRepository codeRepository = new CodeRepository();
-            List<TaskCode> codeList;
+            List<Contracts.TaskCode> codeList;
             try
             {
 				// This label differs from the method name, so audit searches for this operation
@@ -164,7 +164,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                 else
                 {
                     auditLog.Info("Token validation failed: " + loginUser.isValidUser, request);
-                    TaskCode taskCode = new TaskCode
+                    Contracts.TaskCode taskCode = new Contracts.TaskCode
                     {
                         ErrorData = new Error
                         {
@@ -174,7 +174,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                         }
                     };
                     // Same single-item error convention as the other list endpoints.
-                    codeList = new List<TaskCode> { taskCode };
+                    codeList = new List<Contracts.TaskCode> { taskCode };
                 }
 
             }
@@ -242,10 +242,10 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
-        public async Task<List<ActivityCode>> GetActCodes(DJangoRequest request)
+        public async Task<List<Contracts.ActivityCode>> GetActCodes(DJangoRequest request)
         {
             ActCodeRepository expcodeRepository = new ActCodeRepository();
-            List<ActivityCode> expCodeList;
+            List<Contracts.ActivityCode> expCodeList;
             try
             {
 				auditLog.Info("GetActivityCodes:-->Begins", request);
@@ -260,7 +260,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                 else
                 {
                     auditLog.Info("Token validation failed: " + loginUser.isValidUser, request);
-                    ActivityCode taskCodes = new ActivityCode
+                    Contracts.ActivityCode taskCodes = new Contracts.ActivityCode
                     {
                         ErrorData = new Error
                         {
@@ -271,7 +271,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                     };
                     // Single-item error list, following the same convention as the other list
                     // endpoints.
-                    expCodeList = new List<ActivityCode> { taskCodes };
+                    expCodeList = new List<Contracts.ActivityCode> { taskCodes };
                 }
 
             }
@@ -546,10 +546,10 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
-        public async Task<List<TextCode>> GetTextCodes(DJangoRequest request)
+        public async Task<List<Contracts.TextCode>> GetTextCodes(DJangoRequest request)
         {
             TextCodeRepository txtcodeRepository = new TextCodeRepository();
-            List<TextCode> txtCodeList;
+            List<Contracts.TextCode> txtCodeList;
             try
             {
 				auditLog.Info("GetTextCodes:-->Begins", request);
@@ -564,7 +564,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                 else
                 {
                     auditLog.Info("Token validation failed: " + loginUser.isValidUser, request);
-                    TextCode textCodes = new TextCode
+                    Contracts.TextCode textCodes = new Contracts.TextCode
                     {
                         ErrorData = new Error
                         {
@@ -575,7 +575,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                     };
                     // The single TextCode holds only ErrorData. Clients read the first item to
                     // detect the failure.
-                    txtCodeList = new List<TextCode> { textCodes };
+                    txtCodeList = new List<Contracts.TextCode> { textCodes };
                 }
 
             }
@@ -729,10 +729,10 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
         /// </summary>
         /// <param name="request"></param>
         /// <returns>Matter details</returns>
-        public async Task<Matter> GetMatterBillingAgreement(DJangoRequest request)
+        public async Task<Contracts.Matter> GetMatterBillingAgreement(DJangoRequest request)
         {
             MatterRepository matterRepository = new MatterRepository();
-            Matter mba;
+            Contracts.Matter mba;
 
             try
             {
@@ -748,7 +748,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                 else
                 {
                     auditLog.Info("Token validation failed: " + loginUser.isValidUser, request);
-                    mba = new Matter
+                    mba = new Contracts.Matter
                     {
                         ErrorData = new Error
                         {
@@ -865,10 +865,10 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
-        public async Task<List<ExpenseCode>> GetExpenseCodes(DJangoRequest request)
+        public async Task<List<Contracts.ExpenseCode>> GetExpenseCodes(DJangoRequest request)
         {
             ExpenseRepository expenseRepository = new ExpenseRepository();
-            List<ExpenseCode> expenseCodeList;
+            List<Contracts.ExpenseCode> expenseCodeList;
 
             try
             {
@@ -884,7 +884,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                 else
                 {
                     auditLog.Info("Token validation failed: " + loginUser.isValidUser, request);
-                    ExpenseCode expCode = new ExpenseCode
+                    Contracts.ExpenseCode expCode = new Contracts.ExpenseCode
                     {
                         ErrorData = new Error
                         {
@@ -895,7 +895,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                     };
                     // Single-item error list, following the same convention as the other list
                     // endpoints.
-                    expenseCodeList = new List<ExpenseCode> { expCode };
+                    expenseCodeList = new List<Contracts.ExpenseCode> { expCode };
                 }
 
             }

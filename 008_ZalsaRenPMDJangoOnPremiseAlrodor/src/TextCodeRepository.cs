@@ -10,8 +10,6 @@ using ZalsaRen.PM.DJango.Contracts;
 
 using log4net;
 
-using Alrodor.Common;
-
 using Newtonsoft.Json;
 
 namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ZalsaRen.PM.DJango.Common;
 using ZalsaRen.PM.DJango.Contracts;
-using ZalsaRen.PM.DJango.Contracts.Extensions;
-using ZalsaRen.PM.DJango.OnPremise.Alrodor.Infrastructure;
 using ZalsaRen.PM.DJango.Security;
 using Newtonsoft.Json;
 using System;

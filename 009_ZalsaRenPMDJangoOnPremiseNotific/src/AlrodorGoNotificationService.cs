@@ -25,7 +25,7 @@ namespace ZalsaRen.PM.DJango.OnPremiseNotificationService
     public class AlrodorGoNotificationService : ServiceBase
     {
         Timer[] _timerArr;
-        Timer _freqTimer;
+        Timer _freqTimer = new Timer();
         Dictionary<int, DraftNotificationSettings> _settings = new Dictionary<int, DraftNotificationSettings>();
         List<ApplicationKeyDetails> _appKeyDetails;
         bool[] _isSendNotificationScheduled;
@@ -97,7 +97,7 @@ namespace ZalsaRen.PM.DJango.OnPremiseNotificationService
                 ((ISupportInitialize)(_timerArr[threadID])).BeginInit();
                 _timerArr[threadID].Enabled = false;
                 _timerArr[threadID].Interval = 5000;
-                _timerArr[threadID].Elapsed += new ElapsedEventHandler((sender, e) => OnTimer(threadID, e));
+                _timerArr[threadID].Elapsed += new System.Timers.ElapsedEventHandler((sender, e) => OnTimer(threadID, e));
                 ((ISupportInitialize)(_timerArr[threadID])).EndInit();
 
                 log.Info("Initialized Timer", threadID);
@@ -116,7 +116,7 @@ namespace ZalsaRen.PM.DJango.OnPremiseNotificationService
                 ((ISupportInitialize)(_freqTimer)).BeginInit();
                 _freqTimer.Enabled = false;
                 _freqTimer.Interval = 5000;
-                _freqTimer.Elapsed += new ElapsedEventHandler(OnFreqTimer);
+                _freqTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnFreqTimer);
                 ((ISupportInitialize)(_freqTimer)).EndInit();
 
                 log.Info("Initialized Freq Timer");
@@ -226,7 +226,7 @@ namespace ZalsaRen.PM.DJango.OnPremiseNotificationService
         /// <summary>
         /// source is the boxed threadID supplied by the lambda in InitializeService, not the Timer.
         /// </summary>
-        protected void OnTimer(object source, ElapsedEventArgs e)
+        protected void OnTimer(object source, System.Timers.ElapsedEventArgs e)
         {
             var threadID = Convert.ToInt32(source);
             // Disabled for the whole run so a slow send cannot overlap the next tick; finally
@@ -261,7 +261,7 @@ namespace ZalsaRen.PM.DJango.OnPremiseNotificationService
             }
         }
 
-        protected void OnFreqTimer(object source, ElapsedEventArgs e)
+        protected void OnFreqTimer(object source, System.Timers.ElapsedEventArgs e)
         {
             _freqTimer.Enabled = false;
 
