@@ -1,6 +1,7 @@
 // Stand-in for the firm's SQL Server: rewrites the T-SQL that EF6's SQL Server provider and the code send into
 // PostgreSQL (names folded to lower case, [dbo]. dropped, TOP → LIMIT, the functions and types EF emits, table hints,
-// DISABLE/ENABLE TRIGGER, ALTER COLUMN, DELETE/INSERT without FROM/INTO), one statement at a time.
+// DISABLE/ENABLE TRIGGER, ALTER COLUMN, DELETE/INSERT without FROM/INTO, an UPDATE that sets only a variable), one
+// statement at a time.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -177,6 +178,17 @@ namespace SqlServerStandIn
                 case "DELETE":
                     if (!t[1].Is("FROM")) t.Insert(1, W("FROM"));
                     break;
+                case "UPDATE":
+                {
+                    // UPDATE t SET @p = 0 WHERE (key = @0) (EF6 touching a row that changes no column) → SET key = key
+                    int set = t.FindIndex(x => x.Is("SET")), where = t.FindIndex(x => x.Is("WHERE"));
+                    if (set > 0 && where > set + 1 && t[set + 1].K == K.Param)
+                    {
+                        var key = t.Skip(where + 1).First(x => x.K == K.Name || x.K == K.Word);
+                        t = t.Take(set + 1).Concat(new[] { key, S("="), key }).Concat(t.Skip(where)).ToList();
+                    }
+                    break;
+                }
                 case "INSERT":
                     if (!t[1].Is("INTO")) t.Insert(1, W("INTO"));
                     st.InsertTable = t[2].S.ToLowerInvariant();
