@@ -61,6 +61,7 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                 auditLog.Info("Expense Request P.No:" + expenseRequest.PageNumber + ", Skip:" + skip + ", FromDate:" + expenseRequest.FromDate + ", ToDate:" + expenseRequest.ToDate
                     + ", Code:" + expenseRequest.ExpenseCode, request);
 
+                bool noExpenseCode = string.IsNullOrWhiteSpace(expenseRequest.ExpenseCode), noSearchTerm = string.IsNullOrWhiteSpace(expenseRequest.SearchTerm);
                 await Task.Run(() =>
                 {
                     using (AlrodorEntities entities = new AlrodorEntities(ConnectionHelper.GetConStrSQL(request.Header.FirmID, entityConnection: true)))
@@ -87,10 +88,10 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                                                && tle.MatterSysNbr == ma.MatSysNbr
                                                && tle.ClientSysNbr == cl.CliSysNbr
                                                && tle.CreatorSysNbr == u.SystemNumber
-                                               && (string.IsNullOrWhiteSpace(expenseRequest.ExpenseCode) || tle.ExpenseCode.Contains(expenseRequest.ExpenseCode))
+                                               && (noExpenseCode || tle.ExpenseCode.Contains(expenseRequest.ExpenseCode))
                                                && tle.EntryDate >= expenseRequest.FromDate
                                                && tle.EntryDate <= expenseRequest.ToDate
-                                               && (string.IsNullOrWhiteSpace(expenseRequest.SearchTerm)
+                                               && (noSearchTerm
                                                || u.Name.Contains(expenseRequest.SearchTerm)
                                                || tle.ExpenseCode.Contains(expenseRequest.SearchTerm)
                                                || cl.CliNickName.Contains(expenseRequest.SearchTerm)
@@ -109,9 +110,8 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                                                    us = u,
                                                    ecs = ec,
                                                    ImageLink = atc != null && !string.IsNullOrEmpty(atc.Name) ? atc.Name : string.Empty,
-                                                   RejectReason = attc2 != null && !string.IsNullOrEmpty(attc2.Name) ?
-                                                   JsonConvert.DeserializeObject<ExpenseRepository.RejectAttachment>(System.Text.Encoding.UTF8.GetString(attc2.AttachmentObject)).EAAcceptRejectReason
-                                                   : (eea2 != null ? eea2.AcceptRejectReason : string.Empty),
+                                                   attc2,
+                                                   eea2,
                                                })
                                                .AsEnumerable()
                                                .OrderByDescending(t => t.es.LastModifiedDate)
@@ -137,7 +137,9 @@ namespace ZalsaRen.PM.DJango.OnPremise.Alrodor.Service
                                                    UserName = t.us != null ? t.us.Name : string.Empty,
                                                    EntryStatus = t.es.EntryStatus,
                                                    AttachmentName = t.ImageLink,
-                                                   RejectReason = t.RejectReason,
+                                                   RejectReason = t.attc2 != null && !string.IsNullOrEmpty(t.attc2.Name) ?
+                                                   JsonConvert.DeserializeObject<ExpenseRepository.RejectAttachment>(System.Text.Encoding.UTF8.GetString(t.attc2.AttachmentObject)).EAAcceptRejectReason
+                                                   : (t.eea2 != null ? t.eea2.AcceptRejectReason : string.Empty),
                                                    TaskCodeId = t.es.TaskCode
                                                }).Skip(skip).Take(expenseRequest.PageSize).ToList<Expense>();
 
