@@ -77,7 +77,7 @@ namespace Tests.AlrodorGo
             using (var alrodor = Registry.LocalMachine.OpenSubKey(@"Software\Alrodor\Alrodor", true))
             {
                 var defaults = alrodor.GetSubKeyNames().Where(name => Convert.ToString(alrodor.OpenSubKey(name).GetValue(null)) == "0").ToList();
-                void SetDefaults(string value) => defaults.ForEach(name => { using (var company = alrodor.OpenSubKey(name, true)) company.SetValue("", value); });
+                void SetDefaults(string value) => defaults.ForEach(name => { using (var company = alrodor.OpenSubKey(name, true)) { company.SetValue("", value); company.Flush(); } });
                 try
                 {
                     SetDefaults("1");
