@@ -36,35 +36,17 @@ namespace ZalsaRen.AlrodorGo.DataAccess.Repositories
 
         public List<UserEntity> GetUserData()
         {
-            List<UserEntity> users = new List<UserEntity>();
-            try
-            {
-
-                using (_context)
-                {
-
-                    foreach (var user in _context.Employees)
-                    {
-
-                        var employeeRow = _context.MobileEmployees.Where(x => x.MEEmpSysNbr == user.EmpSysNbr).FirstOrDefault();
-                        UserEntity userEntity = new UserEntity { User_ID = user.EmpSysNbr, User_name = user.EmpID, User_Description = user.EmpName, MobileEmailAddr = user.EmpEmail};
-
-                        if(employeeRow!=null)
-                        {
-                            userEntity.Password = employeeRow.MEMobilePassword;
-                        }
-                        users.Add(userEntity);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                throw ex;
-            }
-            return users;
+            return GetUserData(_context.Employees);
         }
 
         public List<UserEntity> GetUserData(int UserID)
+        {
+            return GetUserData(from x in _context.Employees
+                               where x.EmpSysNbr == UserID
+                               select x);
+        }
+
+        private List<UserEntity> GetUserData(IQueryable<Employee> employees)
         {
             List<UserEntity> users = new List<UserEntity>();
             try
@@ -73,9 +55,7 @@ namespace ZalsaRen.AlrodorGo.DataAccess.Repositories
                 using (_context)
                 {
 
-                    foreach (var user in from x in _context.Employees
-                                         where x.EmpSysNbr == UserID
-                                         select x)
+                    foreach (var user in employees)
                     {
                         
                         var employeeRow = _context.MobileEmployees.Where(x => x.MEEmpSysNbr == user.EmpSysNbr).FirstOrDefault();
